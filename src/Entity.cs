@@ -357,7 +357,7 @@ namespace NewSES_Editor_WPF
 
         public INode Original
         {
-            get;
+            get { return mOriginal; }
         }
         public void changeChild()
         {

@@ -658,14 +658,11 @@ namespace NewSES_Editor_WPF
                     Relation tmp3 = attrbPanel.DataContext as Relation;
                     if (tmp3 != null)
                     {
-                        // Unlike the coupling loop below, this loop doesn't step back after
-                        // RemoveAt, so of two matching rows next to each other, the second is
-                        // skipped.
                         for (int i = 0; i < tmp3.Priority.Count;i++)
                         {
                             if (tmp3.Priority[i].Name == _delname)
                             {
-                                tmp3.Priority.RemoveAt(i);
+                                tmp3.Priority.RemoveAt(i--);
                             }
                         }
 

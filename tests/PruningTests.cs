@@ -28,6 +28,7 @@ namespace NewSES_Editor_WPF.Tests
             Assert.True(spec.IsPruned);
             Assert.Empty(Relation.SpecializationSet);
             Assert.Equal("CAR", rootRelation.Priority[0].Name);
+            Assert.Equal("CAR", rootRelation.Coupling[0].Destination);
 
             Assert.True(command.UnExecute());
 
@@ -37,6 +38,8 @@ namespace NewSES_Editor_WPF.Tests
             Assert.False(spec.IsPruned);
             Assert.Contains(spec, Relation.SpecializationSet);
             Assert.Equal(PruningType.SPECIALIZATION, car.PruningType);
+            Assert.Equal("VEHICLE", rootRelation.Priority[0].Name);
+            Assert.Equal("VEHICLE", rootRelation.Coupling[0].Destination);
         }
 
         [Fact]

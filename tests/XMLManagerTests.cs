@@ -61,5 +61,23 @@ namespace NewSES_Editor_WPF.Tests
                 new[] { "type", "parent", "index", "source", "outport", "destin", "inport", "selected" }
                     .Select(a => (string)coupling.Attribute(a)));
         }
+
+        [Fact]
+        public void SaveToXMLSkipsTheCopiesOfShownSiblings()
+        {
+            Entity root = makeEntity("CAR");
+            Relation multiple = makeRelation(root, RelType.MULTIPLE);
+            Entity wheel = makeEntity(multiple, "WHEEL");
+            makeRelation(wheel, RelType.DECOMPOSITION);
+            wheel.setMembers(2);
+            multiple.IsPruned = true;
+            multiple.buildChildSibling();
+            multiple.showSibling();
+
+            XElement ses = save(root);
+
+            Assert.Equal(new[] { "CARS", "CARS_mdec" },
+                ses.Elements("item").Select(e => (string)e.Attribute("name")));
+        }
     }
 }
