@@ -568,7 +568,7 @@ namespace NewSES_Editor_WPF
         /// <param name="e"></param>
         private void OnPathClick(object sender, RoutedEventArgs e)
         {
-            StringBuilder path = new StringBuilder();
+            StringBuilder path = new StringBuilder(100);
             // If the key is missing the buffer gets "error", and it is cut at 100 characters,
             // which limits how long a shown path can be.
             C_INIF.GetPrivateProfileString("ProjectPath", "PATH", "error", path, 100, INI);
