@@ -146,9 +146,9 @@ namespace NewSES_Editor_WPF
                     xml_writer.WriteEndElement();
                 }
             }
-            // Children follows the sibling toggle, so a relation that shows siblings hands its
-            // copies to this walk.
-            foreach (INode child in node.Children)
+            // Children follows the sibling toggle, so a copy stands here for its Original, and
+            // each real child is written once.
+            foreach (INode child in node.Children.Select(c => c.Original ?? c).Distinct())
                 saveDFS(xml_writer, child);
         }
         // ------------------ Load from XML file. ----------

@@ -76,8 +76,11 @@ namespace NewSES_Editor_WPF.Tests
 
             XElement ses = save(root);
 
-            Assert.Equal(new[] { "CARS", "CARS_mdec" },
+            Assert.Equal(new[] { "CARS", "CARS_mdec", "WHEEL", "WHEEL_dec" },
                 ses.Elements("item").Select(e => (string)e.Attribute("name")));
+            Assert.False(multiple.HideSibling);
+            multiple.hideSibling();
+            Assert.Equal(ses.ToString(), save(root).ToString());
         }
     }
 }
