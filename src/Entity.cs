@@ -275,7 +275,8 @@ namespace NewSES_Editor_WPF
         /// <summary>
         /// Returns 0 on success; 1 if an entity reached by walking up the relation chain has this
         /// name, 2 if a direct child of the parent relation has it, 3 if an entity below this one
-        /// has it. The name is upper-cased first, so checks and the stored name ignore case.
+        /// has it, 4 if an entity elsewhere in the dictionary has it. The name is upper-cased first,
+        /// so checks and the stored name ignore case.
         /// </summary>
         public int setName2(string name)
         {
@@ -316,6 +317,10 @@ namespace NewSES_Editor_WPF
                 {
                     return 3;
                 }
+            }
+            if (nameDict.TryGetValue(name, out result) && result != this)
+            {
+                return 4;
             }
 
             // 이름중복체크가 끝난다음 이름 설정

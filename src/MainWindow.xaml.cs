@@ -228,8 +228,9 @@ namespace NewSES_Editor_WPF
             // 이미 만들어진 트리가 있을 경우 저장할지 물어 본 후에 tree 삭제 후 생성
             if (result == MessageBoxResult.Yes)
             {
-                // If the user cancels the save dialog started here, the tree is still cleared.
+                // If the user cancels the save dialog started here, the tree is kept.
                 OnSaveClick(sender, e);
+                if (!IsSaved) return;
                 clearTree();
                 root = new Entity();
                 TV.Items.Add(root);
@@ -559,6 +560,8 @@ namespace NewSES_Editor_WPF
             ICommand command = redoStack.Pop();
             command.Execute();
             undoStack.Push(command);
+            // Redoing the last step with no specialization left open finishes pruning again.
+            IsPruningEnd = redoStack.Count == 0 && Relation.SpecializationSet.Count == 0;
         }
 
         /// <summary>
@@ -751,8 +754,8 @@ namespace NewSES_Editor_WPF
                         rename.Text += "S"; 
                     if (rename.Text == pastname) return;
 
-                    // setName2 returns 0 on success; 1, 2 and 3 mean a clash with the parent, a
-                    // sibling or a child, and the name is then left unchanged.
+                    // setName2 returns 0 on success; 1, 2, 3 and 4 mean a clash with the parent, a
+                    // sibling, a child or another node, and the name is then left unchanged.
                     switch (entity.setName2(rename.Text))
                     {
                         case 0:
@@ -765,6 +768,9 @@ namespace NewSES_Editor_WPF
                             return;
                         case 3:
                             printLog("A node cannot have the same name as children node");
+                            return;
+                        case 4:
+                            printLog("A node cannot have the same name as another node");
                             return;
                     }
 
@@ -842,7 +848,7 @@ namespace NewSES_Editor_WPF
             if (dialog.ShowDialog() == true)
             {
                 Dictionary<Entity, Relation> parenDit = new Dictionary<Entity, Relation>();
-                XmlTextReader reader = new XmlTextReader(dialog.FileName);
+                using XmlTextReader reader = new XmlTextReader(dialog.FileName);
                 // With XmlResolver set to null, no external entities or DTDs are fetched while
                 // reading the chosen file.
                 reader.XmlResolver = null;
@@ -924,7 +930,7 @@ namespace NewSES_Editor_WPF
                                         {
                                             for(int i =0; i<en.countChildren();i++)
                                             {
-                                                (en.Children[i] as Relation).deleteNode();
+                                                (en.Children[i--] as Relation).deleteNode();
                                             }
                                             printLog("Member number should be a number");
                                             return;
@@ -933,7 +939,7 @@ namespace NewSES_Editor_WPF
                                         {
                                             for (int i = 0; i < en.countChildren(); i++)
                                             {
-                                                (en.Children[i] as Relation).deleteNode();
+                                                (en.Children[i--] as Relation).deleteNode();
                                             }
                                             printLog("Member number should be a number");
                                             return;
@@ -942,7 +948,7 @@ namespace NewSES_Editor_WPF
                                         {
                                             for (int i = 0; i < en.countChildren(); i++)
                                             {
-                                                (en.Children[i] as Relation).deleteNode();
+                                                (en.Children[i--] as Relation).deleteNode();
                                             }
                                             printLog("Member number is too big");
                                             return;
@@ -958,7 +964,7 @@ namespace NewSES_Editor_WPF
                                             {
                                                 for (int i = 0; i < en.countChildren(); i++)
                                                 {
-                                                    (en.Children[i] as Relation).deleteNode();
+                                                    (en.Children[i--] as Relation).deleteNode();
                                                 }
                                                 printLog("Depth number should be greater than zero");
                                                 return;
@@ -968,7 +974,7 @@ namespace NewSES_Editor_WPF
                                         {
                                             for (int i = 0; i < en.countChildren(); i++)
                                             {
-                                                (en.Children[i] as Relation).deleteNode();
+                                                (en.Children[i--] as Relation).deleteNode();
                                             }
                                             printLog("Depth number should be a number");
                                             return;
@@ -977,7 +983,7 @@ namespace NewSES_Editor_WPF
                                         {
                                             for (int i = 0; i < en.countChildren(); i++)
                                             {
-                                                (en.Children[i] as Relation).deleteNode();
+                                                (en.Children[i--] as Relation).deleteNode();
                                             }
                                             printLog("Depth number should be a number");
                                             return;
@@ -986,7 +992,7 @@ namespace NewSES_Editor_WPF
                                         {
                                             for (int i = 0; i < en.countChildren(); i++)
                                             {
-                                                (en.Children[i] as Relation).deleteNode();
+                                                (en.Children[i--] as Relation).deleteNode();
                                             }
                                             printLog("Depth number is too big");
                                             return;
@@ -1013,6 +1019,10 @@ namespace NewSES_Editor_WPF
                                         }
                                         catch (ArgumentNullException ex)
                                         {
+                                            for (int i = 0; i < en.countChildren(); i++)
+                                            {
+                                                (en.Children[i--] as Relation).deleteNode();
+                                            }
                                             printLog("The node name does not exist");
                                             return;
                                         }
@@ -1029,7 +1039,7 @@ namespace NewSES_Editor_WPF
                                         {
                                             for(int i =0; i<en.countChildren(); i++)
                                             {
-                                                (en.Children[i] as Relation).deleteNode();
+                                                (en.Children[i--] as Relation).deleteNode();
                                             }
 
                                             if (ret == 1)
@@ -1040,9 +1050,13 @@ namespace NewSES_Editor_WPF
                                             {
                                                 printLog("A node cannot have the same name as sibling node");
                                             }
-                                            else
+                                            else if (ret == 3)
                                             {
                                                 printLog("A node cannot have the same name as children node");
+                                            }
+                                            else
+                                            {
+                                                printLog("A node cannot have the same name as another node");
                                             }
                                             return;
                                         }
@@ -1075,6 +1089,15 @@ namespace NewSES_Editor_WPF
                                     // coupling elements that follow are attached to it.
                                     Relation rel = (ofParent = ride as Relation);
                                     Entity parent = Entity.findEntityByName(parent_temp);
+                                    if (parent == null)
+                                    {
+                                        for (int i = 0; i < en.countChildren(); i++)
+                                        {
+                                            (en.Children[i--] as Relation).deleteNode();
+                                        }
+                                        printLog("The node name does not exist");
+                                        return;
+                                    }
                                     parent.addChild(ride);
                                     parenDit[parent] = rel;
 
@@ -1105,7 +1128,7 @@ namespace NewSES_Editor_WPF
                                         {
                                             for (int i = 0; i < en.countChildren(); i++)
                                             {
-                                                (en.Children[i] as Relation).deleteNode();
+                                                (en.Children[i--] as Relation).deleteNode();
                                             }
 
                                             printLog("A node cannot have blank name");
@@ -1134,7 +1157,7 @@ namespace NewSES_Editor_WPF
                                         {
                                             for (int i = 0; i < en.countChildren(); i++)
                                             {
-                                                (en.Children[i] as Relation).deleteNode();
+                                                (en.Children[i--] as Relation).deleteNode();
                                             }
 
                                             printLog("The coupling source does not exist");
@@ -1149,7 +1172,7 @@ namespace NewSES_Editor_WPF
                                         {
                                             for (int i = 0; i < en.countChildren(); i++)
                                             {
-                                                (en.Children[i] as Relation).deleteNode();
+                                                (en.Children[i--] as Relation).deleteNode();
                                             }
 
                                             printLog("The coupling outport does not exist");
@@ -1163,7 +1186,7 @@ namespace NewSES_Editor_WPF
                                         {
                                             for (int i = 0; i < en.countChildren(); i++)
                                             {
-                                                (en.Children[i] as Relation).deleteNode();
+                                                (en.Children[i--] as Relation).deleteNode();
                                             }
 
                                             printLog("The coupling destination does not exist");
@@ -1177,7 +1200,7 @@ namespace NewSES_Editor_WPF
                                         {
                                             for (int i = 0; i < en.countChildren(); i++)
                                             {
-                                                (en.Children[i] as Relation).deleteNode();
+                                                (en.Children[i--] as Relation).deleteNode();
                                             }
 
                                             printLog("The coupling inport does not exist");
@@ -1191,10 +1214,15 @@ namespace NewSES_Editor_WPF
                     }
                     catch (XmlException e1)
                     {
-                        // An XmlException doesn't end the loop. Reading continues with the next
-                        // node, and the delayed couplings and priorities are still applied.
+                        // Malformed XML undoes the partial merge, and the delayed couplings and
+                        // priorities are not applied.
                         Console.WriteLine("Exception occurs: {0}\n", e1.Message);
+                        for (int i = 0; i < en.countChildren(); i++)
+                        {
+                            (en.Children[i--] as Relation).deleteNode();
+                        }
                         printLog("Cannot merge the node with wrong SES file");
+                        return;
                     }
                 }
                 foreach (XMLManager.DelayCoupling dc in delayedCoupling)

@@ -41,6 +41,7 @@ namespace NewSES_Editor_WPF
             bool isOK = false;
 
             // Spec pruning하면 관계는 숨겨지고 자동으로 specific관계 생김
+            bool wasHidden = targetNode.HideSibling;
             targetNode.hideSibling();
 
 
@@ -56,7 +57,10 @@ namespace NewSES_Editor_WPF
                 targetNode.clearChildren();
 
                 foreach (Entity e in entities)
+                {
+                    e.setModelType(multype == MulType.BROADCAST ? Model.BROADCAST : Model.CONTROLLED);
                     targetNode.addChild(e);
+                }
 
                 targetNode.childModified();
                 targetNode.IsPruned = true;
@@ -95,7 +99,11 @@ namespace NewSES_Editor_WPF
                     targetNode.IsPruned = true; // CUT이 된 Node 임을 알림.
                 }
 
-                else return false;
+                else
+                {
+                    if (!wasHidden) targetNode.showSibling();
+                    return false;
+                }
 
 
                 isOK = false;
@@ -137,10 +145,11 @@ namespace NewSES_Editor_WPF
                 // 실패했다면 다시 처음 상태로 되돌린다.
                 else
                 {
-                    // Cancelling the split undoes the first dialog's changes, but the member
-                    // counts already set stay in place.
+                    // Cancelling the split undoes the first dialog's changes and the sibling
+                    // toggle, but the member counts already set stay in place.
                     targetNode.setMultipleType(MulType.BROADCAST);
                     targetNode.IsPruned = false;
+                    if (!wasHidden) targetNode.showSibling();
                     targetNode.childModified();
 
                     return false;

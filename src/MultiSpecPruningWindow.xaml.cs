@@ -90,8 +90,9 @@ namespace NewSES_Editor_WPF
                 }
                 else
                 {
-                    // Pasted non-digit text throws here, because only typed input is filtered.
-                    childNum[idx] = int.Parse(box.Text);
+                    // Only typed input is filtered, so pasted text that is not a count ends the
+                    // click here.
+                    if (!int.TryParse(box.Text, out childNum[idx]) || childNum[idx] < 0) return;
                     total += childNum[idx];
                 }
             }

@@ -24,6 +24,7 @@ namespace NewSES_Editor_WPF
             // Only a relation with exactly one child can be multiplied.
             if (targetNode.Children.Count != 1) return false;
 
+            bool wasHidden = targetNode.HideSibling;
             targetNode.hideSibling();
 
             // On redo the dialog is skipped and the values chosen the first time are used again.
@@ -32,7 +33,12 @@ namespace NewSES_Editor_WPF
                 MultiplePruningWindow dlg = new MultiplePruningWindow();
                 dlg.setNode(targetNode);
 
-                if (dlg.ShowDialog() != true) return false;
+                if (dlg.ShowDialog() != true)
+                {
+                    // A cancelled dialog gives the sibling toggle back as it was.
+                    if (!wasHidden) targetNode.showSibling();
+                    return false;
+                }
 
                 child = targetNode.Children[0] as Entity;
                 oldMembers = child.Members;

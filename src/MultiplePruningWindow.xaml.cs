@@ -82,9 +82,8 @@ namespace NewSES_Editor_WPF
                 // fail; an empty box throws FormatException.
                 this.Numbers = int.Parse(numberInput.Text.Trim());
 
-                // Zero members is rejected; negatives cannot be typed because the minus sign is
-                // filtered out.
-                if (this.Numbers == 0)
+                // Zero members is rejected, and so is a pasted negative number.
+                if (this.Numbers <= 0)
                 {
                     mainWindow.printLog("Member number should be greater than zero");
                     return;

@@ -52,9 +52,9 @@ namespace NewSES_Editor_WPF
                 string[] result = text.Split(charSeparators, StringSplitOptions.RemoveEmptyEntries);
                 if (text != "" && result.Length > 0)
                 {
-                    if (result[0].Equals("PORT"))
+                    // A line consisting only of "PORT" has no second token and is skipped.
+                    if (result[0].Equals("PORT") && result.Length > 1)
                     {
-                        // A line consisting only of "PORT" has no second token and throws here.
                         ports.Add(result[1]);
                     }
                 }

@@ -143,7 +143,7 @@ namespace NewSES_Editor_WPF
                 // 수정할 priority 이외에 같은 priority가 있으면 경고한다.
                 // pos는 수정되는 priority의 index 정보를 가지고 있음 , 
                 // 접근하는 priority가 자기 자신이 아니때 여전히 같은 값이라면 exception이다!
-                if (relation.Priority[i].Priority == priority && name != relation.Priority[i].Name)
+                if (relation.Priority[i].Priority == priority && name != relation.Priority[i].Name && pos != i)
                 {
                     mainWindow.printLog("Cannot edit the same priority or name");
                     return false;

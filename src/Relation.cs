@@ -17,9 +17,9 @@ namespace NewSES_Editor_WPF
     public class Relation : Notifier, INode
     {
         /// <summary>
-        /// Counts how many relations carry each name. setName adds one per call and delete takes
-        /// one away, dropping the key at zero. The dictionary is static, so every tree shares it
-        /// until InitializeRelation clears it.
+        /// Counts how many relations carry each name. setName moves one from the old name to the
+        /// new one and delete takes one away, dropping the key at zero. The dictionary is static,
+        /// so every tree shares it until InitializeRelation clears it.
         /// </summary>
         static Dictionary<string, int> relDict = new Dictionary<string, int>();
 
@@ -153,8 +153,7 @@ namespace NewSES_Editor_WPF
             if (mParent != null)
             {
                 // Derived name: parent "Engine" gives "Engine_spec", "Engine_mdec" or "Engine_dec"
-                // by type. Each call registers the name in relDict again, so re-parenting or
-                // changeType counts it once more. A null parent leaves the name unchanged.
+                // by type. A null parent leaves the name unchanged.
                 string new_name = mParent.getName();
                 if (mType == RelType.SPECIALIZATION) new_name += "_spec";
                 else if (mType == RelType.MULTIPLE) new_name += "_mdec";
@@ -248,8 +247,9 @@ namespace NewSES_Editor_WPF
         public bool setName(string name)
         {
             // There is no uniqueness check. A repeated name raises its count instead of failing:
-            // two relations named "Car_dec" leave a count of 2.
+            // two relations named "Car_dec" leave a count of 2. The old name gives its count back.
             int count;
+            if (mName != null && relDict.ContainsKey(mName) && --relDict[mName] == 0) relDict.Remove(mName);
             if (relDict.TryGetValue(name, out count))
             {
                 relDict[name]++;
@@ -355,9 +355,8 @@ namespace NewSES_Editor_WPF
         // When entity changed, because coupling name be saved on parent, We need to fix it. 
         public void replaceCoupling(String old_name, String new_name)
         {
-            // The loop runs only when some coupling has old_name as Source. Inside the loop,
-            // Destination matches are renamed too.
-            if (mCouplingList.Any(p => p.Source == old_name))
+            // Runs when old_name appears as either Source or Destination.
+            if (mCouplingList.Any(p => p.Source == old_name || p.Destination == old_name))
             {
                 for (int i = 0; i < mCouplingList.Count; i++)
                 {
@@ -445,7 +444,7 @@ namespace NewSES_Editor_WPF
             }
             try
             {
-                parent.makeSingular();
+                parent?.makeSingular();
             }
             catch (AlreadyExistsException)
             {

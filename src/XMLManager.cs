@@ -19,8 +19,9 @@ namespace NewSES_Editor_WPF
         public bool SaveToXML(string file_name, Entity root)
         {
             // FileMode.Create overwrites an existing file. A null encoding makes XmlTextWriter
-            // write UTF-8. The method always returns true; IO errors surface as exceptions.
-            FileStream fileStream = new FileStream(file_name, FileMode.Create);
+            // write UTF-8. The method always returns true; IO errors surface as exceptions, and the
+            // file is closed either way.
+            using FileStream fileStream = new FileStream(file_name, FileMode.Create);
             XmlTextWriter writer = new XmlTextWriter(fileStream, null);
             writer.Formatting = Formatting.Indented;
 
@@ -155,8 +156,7 @@ namespace NewSES_Editor_WPF
         public bool LoadPESFromXML(string file_name, out Entity root)
         {
             Dictionary<Entity, Relation> dict = new Dictionary<Entity, Relation>();
-            LoadFromXML(file_name, out root);
-            if (root == null)
+            if (!LoadFromXML(file_name, out root) || root == null)
                 return false;
             PESProcessing(root);
             return true;
@@ -195,7 +195,7 @@ namespace NewSES_Editor_WPF
             Dictionary<Entity, Relation> dict = new Dictionary<Entity, Relation>();
             root = null;
 
-            XmlTextReader xml_reader = new XmlTextReader(file_name);
+            using XmlTextReader xml_reader = new XmlTextReader(file_name);
             // No external resources such as DTDs are fetched.
             xml_reader.XmlResolver = null;
 
@@ -342,7 +342,7 @@ namespace NewSES_Editor_WPF
 
                                 // Named after attaching, so setName2 can check against the parent
                                 // and siblings. Return codes: 0 ok, 1 parent clash, 2 sibling
-                                // clash, anything else children clash.
+                                // clash, 3 children clash, 4 a clash elsewhere in the tree.
                                 int ret = (node as Entity).setName2(name);
                                 if(ret != 0)
                                 {
@@ -355,9 +355,13 @@ namespace NewSES_Editor_WPF
                                     {
                                         main_window11.printLog("A node cannot have the same name as sibling node");
                                     }
-                                    else
+                                    else if (ret == 3)
                                     {
                                         main_window11.printLog("A node cannot have the same name as children node");
+                                    }
+                                    else
+                                    {
+                                        main_window11.printLog("A node cannot have the same name as another node");
                                     }
                                     return false;
                                 }
@@ -371,6 +375,12 @@ namespace NewSES_Editor_WPF
                                 // priority and coupling elements that follow.
                                 Relation rel = prevRelation = node as Relation;
                                 Entity parent = Entity.findEntityByName(parent_name);
+                                if (parent == null)
+                                {
+                                    MainWindow main_window5 = (MainWindow)Application.Current.MainWindow;
+                                    main_window5.printLog("The node name does not exist");
+                                    return false;
+                                }
                                 parent.addChild(node);
                                 // Overwrites any earlier entry, so entities read after this attach
                                 // to this relation.
@@ -522,7 +532,7 @@ namespace NewSES_Editor_WPF
 
             public void addCoupling()
             {
-                mRelation.addCoupling(src, outport, dst, inport);
+                mRelation?.addCoupling(src, outport, dst, inport);
             }
 
         }
@@ -540,8 +550,9 @@ namespace NewSES_Editor_WPF
 
             public void addPriority()
             {
-                // Numbers each relation's priorities 1, 2, 3 in file order.
-                mRelation.addPriority(mRelation.Priority.Count + 1, name);
+                // Numbers each relation's priorities 1, 2, 3 in file order. One read before any
+                // relation has none and is dropped.
+                mRelation?.addPriority(mRelation.Priority.Count + 1, name);
             }
         }
 

@@ -52,6 +52,10 @@ namespace NewSES_Editor_WPF.Tests
             relation.deleteNode();
             Assert.Empty(root.Children);
             Assert.Equal(Model.ATOMIC, root.ModelType);
+
+            Relation detached = new Relation();
+            detached.setName("FREE_dec");
+            detached.deleteNode();
         }
 
         [Fact]
@@ -67,6 +71,9 @@ namespace NewSES_Editor_WPF.Tests
             Assert.Equal(1, engine.setName2("car"));
             Assert.Equal(2, engine.setName2("wheel"));
             Assert.Equal(3, engine.setName2("piston"));
+            Entity truck = makeEntity("TRUCK");
+            Assert.Equal(4, engine.setName2("truck"));
+            Assert.Same(truck, Entity.findEntityByName("TRUCK"));
             Assert.Equal("ENGINE", engine.getName());
 
             Assert.Equal(0, engine.setName2("motor"));
@@ -132,6 +139,9 @@ namespace NewSES_Editor_WPF.Tests
             CCoupling coupling = Assert.Single(relation.Coupling);
             Assert.Equal(new[] { "CAR", "out", "ENGINE", "in" },
                 new[] { coupling.Source, coupling.Outport, coupling.Destination, coupling.Inport });
+
+            relation.replaceCoupling("ENGINE", "MOTOR");
+            Assert.Equal("MOTOR", coupling.Destination);
         }
 
         [Fact]
