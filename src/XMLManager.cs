@@ -155,7 +155,6 @@ namespace NewSES_Editor_WPF
         // ------------------ Load from XML file. ----------
         public bool LoadPESFromXML(string file_name, out Entity root)
         {
-            Dictionary<Entity, Relation> dict = new Dictionary<Entity, Relation>();
             if (!LoadFromXML(file_name, out root) || root == null)
                 return false;
             PESProcessing(root);
@@ -281,28 +280,28 @@ namespace NewSES_Editor_WPF
                                 }
                                 else if (xml_reader.Name == "members")
                                 {
-                                    MainWindow main_window1 = (MainWindow)Application.Current.MainWindow;
-                                    string strmembers1 = xml_reader.Value;
-                                    strmembers1 = strmembers1.Trim();
+                                    MainWindow main_window = (MainWindow)Application.Current.MainWindow;
+                                    string strmembers = xml_reader.Value;
+                                    strmembers = strmembers.Trim();
                                     try
                                     {
                                         // Trimmed first, so " 4 " parses as 4. Zero and negative
                                         // values are accepted.
-                                        member = int.Parse(strmembers1);
+                                        member = int.Parse(strmembers);
                                     }
                                     catch (ArgumentNullException)
                                     {
-                                        main_window1.printLog("Member number should be a number");
+                                        main_window.printLog("Member number should be a number");
                                         return false;
                                     }
                                     catch (FormatException)
                                     {
-                                        main_window1.printLog("Member number should be a number");
+                                        main_window.printLog("Member number should be a number");
                                         return false;
                                     }
                                     catch (OverflowException)
                                     {
-                                        main_window1.printLog("Member number is too big");
+                                        main_window.printLog("Member number is too big");
                                         return false;
                                     }
                                 }
@@ -332,8 +331,8 @@ namespace NewSES_Editor_WPF
                                     }
                                     catch (ArgumentNullException)
                                     {
-                                        MainWindow main_window4 = (MainWindow)Application.Current.MainWindow;
-                                        main_window4.printLog("The node name does not exist");
+                                        MainWindow main_window = (MainWindow)Application.Current.MainWindow;
+                                        main_window.printLog("The node name does not exist");
                                         return false;
                                     }
                                     if (prnt != null)
@@ -346,22 +345,22 @@ namespace NewSES_Editor_WPF
                                 int ret = (node as Entity).setName2(name);
                                 if(ret != 0)
                                 {
-                                    MainWindow main_window11 = (MainWindow)Application.Current.MainWindow;
+                                    MainWindow main_window = (MainWindow)Application.Current.MainWindow;
                                     if (ret == 1)
                                     {
-                                        main_window11.printLog("A node cannot have the same name as parent node");
+                                        main_window.printLog("A node cannot have the same name as parent node");
                                     }
                                     else if (ret == 2)
                                     {
-                                        main_window11.printLog("A node cannot have the same name as sibling node");
+                                        main_window.printLog("A node cannot have the same name as sibling node");
                                     }
                                     else if (ret == 3)
                                     {
-                                        main_window11.printLog("A node cannot have the same name as children node");
+                                        main_window.printLog("A node cannot have the same name as children node");
                                     }
                                     else
                                     {
-                                        main_window11.printLog("A node cannot have the same name as another node");
+                                        main_window.printLog("A node cannot have the same name as another node");
                                     }
                                     return false;
                                 }
@@ -377,8 +376,8 @@ namespace NewSES_Editor_WPF
                                 Entity parent = Entity.findEntityByName(parent_name);
                                 if (parent == null)
                                 {
-                                    MainWindow main_window5 = (MainWindow)Application.Current.MainWindow;
-                                    main_window5.printLog("The node name does not exist");
+                                    MainWindow main_window = (MainWindow)Application.Current.MainWindow;
+                                    main_window.printLog("The node name does not exist");
                                     return false;
                                 }
                                 parent.addChild(node);
