@@ -847,15 +847,15 @@ namespace NewSES_Editor_WPF
 
             if (dialog.ShowDialog() == true)
             {
-                Dictionary<Entity, Relation> parenDit = new Dictionary<Entity, Relation>();
+                Dictionary<Entity, Relation> parentDict = new Dictionary<Entity, Relation>();
                 using XmlTextReader reader = new XmlTextReader(dialog.FileName);
                 // With XmlResolver set to null, no external entities or DTDs are fetched while
                 // reading the chosen file.
                 reader.XmlResolver = null;
-                INode ride = null;
+                INode node = null;
                 List<XMLManager.DelayCoupling> delayedCoupling = new List<XMLManager.DelayCoupling>();
                 List<XMLManager.DelayPriority> delayedPriority = new List<XMLManager.DelayPriority>();
-                Relation ofParent = null;
+                Relation prevRelation = null;
                 bool read = true;
                 while (read)
                 {
@@ -1008,14 +1008,14 @@ namespace NewSES_Editor_WPF
                                     // root가 아닌 경우
                                     if (parent_temp != "")
                                     {
-                                        ride = new Entity(); Relation tempRelation;
+                                        node = new Entity(); Relation tempRelation;
 
                                         try
                                         {
-                                            // parenDit maps each entity to the last relation read
+                                            // parentDict maps each entity to the last relation read
                                             // under it, so an entity item attaches to the relation
                                             // that came most recently before it in the file.
-                                            parenDit.TryGetValue(Entity.findEntityByName(parent_temp), out tempRelation);
+                                            parentDict.TryGetValue(Entity.findEntityByName(parent_temp), out tempRelation);
                                         }
                                         catch (ArgumentNullException ex)
                                         {
@@ -1029,10 +1029,10 @@ namespace NewSES_Editor_WPF
                                         
                                         
                                         if(tempRelation!=null)
-                                        tempRelation.addChild(ride);
+                                        tempRelation.addChild(node);
                                         
                                         // sidling 체크 (이름 수정에 대한...)
-                                        int ret = (ride as Entity).setName2(name_temp);
+                                        int ret = (node as Entity).setName2(name_temp);
 
                                         // merge node에 있었다가, 실패로 판단되면 전부 지워버리기
                                         if (ret != 0)
@@ -1062,9 +1062,9 @@ namespace NewSES_Editor_WPF
                                         }
                                             
 
-                                        (ride as Entity).setMembers(mems_temp);
-                                        (ride as Entity).setModelType(modelType);
-                                        (ride as Entity).Depth = depth_temp;
+                                        (node as Entity).setMembers(mems_temp);
+                                        (node as Entity).setModelType(modelType);
+                                        (node as Entity).Depth = depth_temp;
                                     }
                                     // parent가 루트인 경우
                                     else
@@ -1083,11 +1083,11 @@ namespace NewSES_Editor_WPF
                                 // relation이다.
                                 else
                                 {
-                                    // ride는 relation
-                                    ride = new Relation();
-                                    // ofParent remembers the last relation read; the priority and
+                                    // node는 relation
+                                    node = new Relation();
+                                    // prevRelation remembers the last relation read; the priority and
                                     // coupling elements that follow are attached to it.
-                                    Relation rel = (ofParent = ride as Relation);
+                                    Relation rel = (prevRelation = node as Relation);
                                     Entity parent = Entity.findEntityByName(parent_temp);
                                     if (parent == null)
                                     {
@@ -1098,8 +1098,8 @@ namespace NewSES_Editor_WPF
                                         printLog("The node name does not exist");
                                         return;
                                     }
-                                    parent.addChild(ride);
-                                    parenDit[parent] = rel;
+                                    parent.addChild(node);
+                                    parentDict[parent] = rel;
 
                                     if (nodeType == NODETYPE.SPECIALIZATION)
                                         rel.changeType(RelType.SPECIALIZATION);
@@ -1138,7 +1138,7 @@ namespace NewSES_Editor_WPF
                                 }
                                 // Priorities and couplings are applied only after the whole file
                                 // is read, when every node they name exists.
-                                delayedPriority.Add(new XMLManager.DelayPriority(ofParent, name_temp));
+                                delayedPriority.Add(new XMLManager.DelayPriority(prevRelation, name_temp));
                             }
                             else if (reader.Name == "coupling")
                             {
@@ -1208,7 +1208,7 @@ namespace NewSES_Editor_WPF
                                         }
                                     }
                                 }
-                                delayedCoupling.Add(new XMLManager.DelayCoupling(ofParent, src_temp, outport_temp, destin_temp, inport_temp));
+                                delayedCoupling.Add(new XMLManager.DelayCoupling(prevRelation, src_temp, outport_temp, destin_temp, inport_temp));
                             }
                         }
                     }
