@@ -26,7 +26,7 @@ namespace NewSES_Editor_WPF
         Entity root;
         string fileName = null;
         string extensionName = null;
-        public static readonly DependencyProperty MyTitleProperty =
+        public static readonly DependencyProperty WindowTitleProperty =
             DependencyProperty.Register("WindowTitle", typeof(string), typeof(MainWindow), new UIPropertyMetadata(null));
         public static readonly DependencyProperty IsInPruningProperty =
             DependencyProperty.RegisterAttached("IsInPruning",
@@ -150,8 +150,8 @@ namespace NewSES_Editor_WPF
         /// </summary>
         public string WindowTitle
         {
-            get { return (string)GetValue(MyTitleProperty); }
-            set { SetValue(MyTitleProperty, value); }
+            get { return (string)GetValue(WindowTitleProperty); }
+            set { SetValue(WindowTitleProperty, value); }
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
