@@ -1931,7 +1931,7 @@ namespace NewSES_Editor_WPF
             }
         }
 
-        private void TraverseHIdeSibling(Entity now)
+        private void TraverseHideSibling(Entity now)
         {
             for (int i = 0; i < now.Children.Count(); i++)
             {
@@ -1946,7 +1946,7 @@ namespace NewSES_Editor_WPF
                     for (int j = 0; j < now.Children[i].Children.Count(); j++)
                     {
                         Entity temp = Entity.findEntityByName(now.Children[i].Children[j].getName().ToString());
-                        TraverseHIdeSibling(temp);
+                        TraverseHideSibling(temp);
                     }
                 }
             }
@@ -1959,7 +1959,7 @@ namespace NewSES_Editor_WPF
 
         private void OnHideAllSiblingClick(object sender, RoutedEventArgs e)
         {
-            TraverseHIdeSibling(root);
+            TraverseHideSibling(root);
         }
 
         /// <summary>
