@@ -1432,7 +1432,7 @@ namespace NewSES_Editor_WPF
             Stack<Relation> Multistack = new Stack<Relation>();
             // This collects every multiple-decomposition relation in breadth-first order, so outer
             // relations are expanded before inner ones.
-            List<Relation> multiple_not_pruned_has_length = new List<Relation>();
+            List<Relation> multipleRelations = new List<Relation>();
 
             Queue<INode> bfsQ = new Queue<INode>();
             bfsQ.Enqueue(root);
@@ -1449,12 +1449,12 @@ namespace NewSES_Editor_WPF
                     Relation tmp2 = tmp as Relation;
                     foreach (Entity child in tmp2.Children)
                         bfsQ.Enqueue(child);
-                    if(tmp2.Type == RelType.MULTIPLE) multiple_not_pruned_has_length.Add(tmp2);
+                    if(tmp2.Type == RelType.MULTIPLE) multipleRelations.Add(tmp2);
                 }
             }
 
             // Attempt multi pruning and multi-spec pruning on pruned structure
-            foreach (Relation item in multiple_not_pruned_has_length)
+            foreach (Relation item in multipleRelations)
             {
                 if (item.IsPruned) continue;
 

@@ -34,7 +34,7 @@ namespace NewSES_Editor_WPF
             {
                 Relation parentRelation = (Relation)parentEntity.getParent();
 
-                bool isBroadCast = false; // 조건을 만족하는 녀석이 하나라도 있는지를 판단하기 위한 bool변수
+                bool hasController = false; // 조건을 만족하는 녀석이 하나라도 있는지를 판단하기 위한 bool변수
 
                 for (int i = 0; i < parentRelation.Children.Count; i++)
                 {
@@ -46,7 +46,7 @@ namespace NewSES_Editor_WPF
                     if (entityObject != parentEntity
                         && entityObject.ModelType == Model.ATOMIC && parentRelation.Children.Count == 2)
                     {
-                        isBroadCast = true;
+                        hasController = true;
 
                         ControllerName.Text = ": " + parentRelation.Children[i].Name;
                         // The controller name stays hidden until the Controlled radio button is
@@ -56,7 +56,7 @@ namespace NewSES_Editor_WPF
                     }
                 }
                 // Stays disabled when no sibling qualifies, leaving Broadcast as the only choice.
-                RB_Controlled.IsEnabled = isBroadCast;
+                RB_Controlled.IsEnabled = hasController;
             }
         }
 
