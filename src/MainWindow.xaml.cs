@@ -337,7 +337,7 @@ namespace NewSES_Editor_WPF
             if (dialog.ShowDialog() == true)
             {
                 // 파일에 XML로 저장하는 함수 (XML 매니저에 위치)
-                XmlManager.SaveToXML(dialog.FileName, (Entity)root);
+                XmlManager.SaveToXML(dialog.FileName, root);
 
                 // filename 갱신
                 fileName = dialog.FileName;
@@ -1924,7 +1924,7 @@ namespace NewSES_Editor_WPF
                     {
                         // Children are looked up by name in the global entity lookup, so entity
                         // names must be unique across the tree.
-                        Entity temp = Entity.findEntityByName(now.Children[i].Children[j].getName().ToString());
+                        Entity temp = Entity.findEntityByName(now.Children[i].Children[j].getName());
                         TraverseShowSibling(temp);
                     }
                 }
@@ -1945,7 +1945,7 @@ namespace NewSES_Editor_WPF
                 {
                     for (int j = 0; j < now.Children[i].Children.Count(); j++)
                     {
-                        Entity temp = Entity.findEntityByName(now.Children[i].Children[j].getName().ToString());
+                        Entity temp = Entity.findEntityByName(now.Children[i].Children[j].getName());
                         TraverseHideSibling(temp);
                     }
                 }
@@ -2115,7 +2115,7 @@ namespace NewSES_Editor_WPF
                 INode entry_node = now.Children[i];
                 for (int j = 0; j < entry_node.Children.Count(); j++)
                 {
-                    Entity next = Entity.findEntityByName(entry_node.Children[j].getName().ToString());
+                    Entity next = Entity.findEntityByName(entry_node.Children[j].getName());
 
                     // 4. 전 깊이 보다 해당 깊이가 클 수 있으니 비교해준다.
                     ret = (ret > Calc_Depth(next, depth + 1)) ? ret : Calc_Depth(next, depth + 1);
@@ -2134,7 +2134,7 @@ namespace NewSES_Editor_WPF
                 INode entry_node = now.Children[i];
                 for (int j = 0; j < entry_node.Children.Count(); j++)
                 {
-                    Entity next = Entity.findEntityByName(entry_node.Children[j].getName().ToString());
+                    Entity next = Entity.findEntityByName(entry_node.Children[j].getName());
                     ret++;
                     ret += Calc_Node(next);
                 }
