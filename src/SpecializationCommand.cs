@@ -62,7 +62,7 @@ namespace NewSES_Editor_WPF
                     this.selectedEntity.changePruningType(PruningType.SPECIALIZATION);
                 // Priorities and couplings on ggParent that named grandParent now follow the
                 // selected entity.
-                this.ggParent.replaceCoupling2(this.grandParent.getName(), this.selectedEntity.getName());
+                this.ggParent.replaceCoupling(this.grandParent.getName(), this.selectedEntity.getName());
                 this.ggParent.replacePriority(this.grandParent.getName(), this.selectedEntity.getName());
             }
             else
@@ -85,7 +85,7 @@ namespace NewSES_Editor_WPF
             if (ggParent != null)
             {
                 this.ggParent.replaceChild(this.selectedEntity, this.grandParent);
-                this.ggParent.replaceCoupling2(this.selectedEntity.getName(), this.grandParent.getName());
+                this.ggParent.replaceCoupling(this.selectedEntity.getName(), this.grandParent.getName());
                 this.ggParent.replacePriority(this.selectedEntity.getName(), this.grandParent.getName());
             }
             else
